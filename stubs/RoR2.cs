@@ -17,7 +17,7 @@ namespace RoR2
     {
         private Action onAvailable;
 
-        public bool available { get; private set; }
+        private bool available;
 
         // Runs the action at once when available, else when MakeAvailable is called.
         public void CallWhenAvailable(Action callback)
