@@ -36,8 +36,7 @@ namespace PrestigiousSkinpack
 
             // The manifest resource name is the assembly's default namespace followed by the
             // embedded file name. Renaming the bundle file or the namespace changes this string.
-            Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("PrestigiousSkinpack.gallariaprestigiousskinpack");
-            using (manifestResourceStream)
+            using (Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("PrestigiousSkinpack.gallariaprestigiousskinpack"))
             {
                 // The bundle is kept in a static field because the shader pass and every skin
                 // method load assets from it later.
